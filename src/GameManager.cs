@@ -465,9 +465,9 @@ public class GameManager : MonoBehaviour {
 	public IEnumerator DeleteSelectedStars(List<Star> select){
 		GameAudioManager.PlayerAudio ("DestroyStar");
 		while (true) {
-			select.ForEach (same => {
+			select.ToList ().ForEach (same => {
 				stars.ForEach (list => {
-					list.ForEach (star => {
+					list.ToList ().ForEach (star => {
 						if (star.Equals (same)) {
 							list.Remove (star);
 							effectManager.DeleteStarEffect(star);

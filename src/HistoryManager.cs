@@ -31,6 +31,11 @@ public class HistoryManager : MonoBehaviour
 
     public AnimationCurve scaleCurve = new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(1, 1, 1, 1));
 
+    void Start()
+    {
+        Init();
+    }
+
     public void Init()
     {
         // Only the level array is checked, and the score array is taken to exist alongside it.
