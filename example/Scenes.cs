@@ -100,7 +100,7 @@ namespace Example {
 			Camera camera = Add<Camera>("Camera");
 			camera.gameObject.tag = "MainCamera";
 			camera.orthographic = true;
-			camera.orthographicSize = Screen.height / 2f;
+			camera.orthographicSize = 480;
 			background = Add<UI2DSprite>("Background");
 			background.gameObject.AddComponent<ScreenAdapt>();
 			bgMask = Obj("BgMask", null, false);
