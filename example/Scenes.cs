@@ -142,21 +142,10 @@ namespace Example {
 			Button("ExitNo", ui.exit, ui.CloseExit);
 			ui.aboutus = Popup("AboutUsPanel");
 			Button("AboutUsClose", ui.aboutus, ui.CloseAboutUs);
-			hearts.gift = Popup("GiftPanel");
-			Button("Item08", hearts.gift, shop.Buy);
-			Button("GiftClose", hearts.gift, hearts.CloseGift);
-			hearts.buyHeart = Popup("BuyHeartPanel");
-			Button("Item06", hearts.buyHeart, shop.Buy);
-			Button("Item07", hearts.buyHeart, shop.Buy);
-			Button("BuyHeartClose", hearts.buyHeart, hearts.CloseBuyHeart);
+			HeartPopups(shop.Buy, hearts.CloseBuyHeart, hearts.CloseGift, out hearts.buyHeart, out hearts.gift);
 
 			help.help = Popup("HelpPanel");
-			help.btn_rule = Tab("Rule", help.help, help.ChangeHelpTab);
-			help.btn_star = Tab("Star", help.help, help.ChangeHelpTab);
-			help.btn_item = Tab("Item", help.help, help.ChangeHelpTab);
-			help.rule = Obj("RulePage", help.help);
-			help.star = Obj("StarPage", help.help);
-			help.item = Obj("ItemPage", help.help);
+			HelpPages(help.help, help.ChangeHelpTab, out help.btn_rule, out help.btn_star, out help.btn_item, out help.rule, out help.star, out help.item);
 			Button("HelpClose", help.help, help.CloseHelp);
 
 			history.history = Popup("HistoryPanel");
@@ -172,6 +161,27 @@ namespace Example {
 			shop.shop = Obj("ShopPanel", null, false);
 			ShopPanel(shop.shop, shop.Buy, out shop.item10, out shop.heart, out shop.coin);
 			Button("ShopClose", shop.shop, shop.CloseShop);
+		}
+
+		/// <summary>The buy-heart and gift popups, built alike in both scenes.</summary>
+		static void HeartPopups(Action<GameObject> buy, EventDelegate.Callback closeBuyHeart, EventDelegate.Callback closeGift, out GameObject buyHeart, out GameObject gift) {
+			buyHeart = Popup("BuyHeartPanel");
+			Button("Item06", buyHeart, buy);
+			Button("Item07", buyHeart, buy);
+			Button("BuyHeartClose", buyHeart, closeBuyHeart);
+			gift = Popup("GiftPanel");
+			Button("Item08", gift, buy);
+			Button("GiftClose", gift, closeGift);
+		}
+
+		/// <summary>The rule, star and item tabs and their pages, built alike for the menu's help and the game's tutorial.</summary>
+		static void HelpPages(GameObject panel, Action<GameObject> change, out UIButton rule, out UIButton star, out UIButton item, out GameObject rulePage, out GameObject starPage, out GameObject itemPage) {
+			rule = Tab("Rule", panel, change);
+			star = Tab("Star", panel, change);
+			item = Tab("Item", panel, change);
+			rulePage = Obj("RulePage", panel);
+			starPage = Obj("StarPage", panel);
+			itemPage = Obj("ItemPage", panel);
 		}
 
 		static void ShopPanel(GameObject panel, Action<GameObject> buy, out GameObject item10, out UILabel heart, out UILabel coin) {
@@ -262,12 +272,7 @@ namespace Example {
 			ui.soundButton = Toggle("Sound", ui.pause, ui.SoundControl);
 
 			tutorial.help = Popup("TutorialPanel");
-			tutorial.btn_rule = Tab("Rule", tutorial.help, tutorial.ChangeHelpTab);
-			tutorial.btn_star = Tab("Star", tutorial.help, tutorial.ChangeHelpTab);
-			tutorial.btn_item = Tab("Item", tutorial.help, tutorial.ChangeHelpTab);
-			tutorial.rule = Obj("RulePage", tutorial.help);
-			tutorial.star = Obj("StarPage", tutorial.help);
-			tutorial.item = Obj("ItemPage", tutorial.help);
+			HelpPages(tutorial.help, tutorial.ChangeHelpTab, out tutorial.btn_rule, out tutorial.btn_star, out tutorial.btn_item, out tutorial.rule, out tutorial.star, out tutorial.item);
 			Button("TutorialClose", tutorial.help, tutorial.CloseHelp);
 			tutorial.mask = Obj("TutorialMask", null, false);
 
@@ -291,13 +296,7 @@ namespace Example {
 			Button("TimeAgain", results.timeModeLose, hearts.CheckHeart);
 			Button("TimeMenu", results.timeModeLose, ui.BackToMenu);
 
-			hearts.buyHeart = Popup("BuyHeartPanel");
-			Button("Item06", hearts.buyHeart, goods.Buy);
-			Button("Item07", hearts.buyHeart, goods.Buy);
-			Button("BuyHeartClose", hearts.buyHeart, hearts.CloseBuyHeart);
-			hearts.gift = Popup("GiftPanel");
-			Button("Item08", hearts.gift, goods.Buy);
-			Button("GiftClose", hearts.gift, hearts.CloseGift);
+			HeartPopups(goods.Buy, hearts.CloseBuyHeart, hearts.CloseGift, out hearts.buyHeart, out hearts.gift);
 			goods.shop = Obj("ShopPanel", null, false);
 			ShopPanel(goods.shop, goods.Buy, out goods.item10, out goods.heart, out goods.coin);
 			Button("ShopClose", goods.shop, goods.CloseShop);

@@ -12,6 +12,17 @@ public class RuleTests : Play {
 		return string.Concat(Game.stars[column].Select(s => s.color + s.type + s.row));
 	}
 
+	/// <summary>Clears the top two stars of column 0, then the whole of the given column with a vertical star, leaving a group in play.</summary>
+	static void ShortenColumnZeroAndRemove(int column) {
+		Paint((c, r) => c == 0 && r >= 8 ? 3 : c == 9 && r < 2 ? 4 : Checker(c, r));
+		Game.stars[column][0].color = 3;
+		Game.stars[column][0].type = "vertical";
+		Tap(0, 9);
+		Wait(2);
+		Tap(column, 0);
+		Wait(2);
+	}
+
 	[Fact]
 	public void GroupSearchSkipsALoneStarAndFollowsEdgesAndShortColumns() {
 		StartNormal();
@@ -65,13 +76,7 @@ public class RuleTests : Play {
 	[Fact]
 	public void TimedRefillFindsEveryEmptySlotAndFillsItInOrder() {
 		StartNormal();
-		Paint((c, r) => c == 0 && r >= 8 ? 3 : c == 9 && r < 2 ? 4 : Checker(c, r));
-		Game.stars[3][0].color = 3;
-		Game.stars[3][0].type = "vertical";
-		Tap(0, 9);
-		Wait(2);
-		Tap(3, 0);
-		Wait(2);
+		ShortenColumnZeroAndRemove(3);
 		LevelManager levels = Script<LevelManager>();
 		levels.FindRemoveList();
 		Assert.Equal(new[] { 8, 9 }.Concat(Enumerable.Range(90, 10)), levels.removeStarsId);
@@ -159,13 +164,7 @@ public class RuleTests : Play {
 	[Fact]
 	public void SavedLevelLoadsBackWithShortAndRemovedColumns() {
 		StartNormal();
-		Paint((c, r) => c == 0 && r >= 8 ? 3 : c == 9 && r < 2 ? 4 : Checker(c, r));
-		Game.stars[5][0].color = 3;
-		Game.stars[5][0].type = "vertical";
-		Tap(0, 9);
-		Wait(2);
-		Tap(5, 0);
-		Wait(2);
+		ShortenColumnZeroAndRemove(5);
 		Game.stars[2][3].type = "coin";
 		Game.stars[7][9].type = "diamond";
 		string[] before = Enumerable.Range(0, 9).Select(Colours).ToArray();
