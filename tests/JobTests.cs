@@ -339,6 +339,7 @@ public class JobTests : Play {
 		Wait(1);
 		Assert.Equal(17, PlayerPrefs.GetInt("heart"));
 		Assert.Equal("17", Text("HeartCount"));
+		Assert.Matches("^00:(19|18)$", Text("HeartTime"));
 
 		PlayerPrefs.SetInt("heart", 3);
 		Click("Pause");
