@@ -129,10 +129,7 @@ namespace UnityEngine {
 	}
 
 	public class Animation : Behaviour {
-		public int timesPlayed;
-
 		public bool Play() {
-			timesPlayed++;
 			return true;
 		}
 	}

@@ -60,10 +60,6 @@ namespace UnityEngine {
 		public override int GetHashCode() {
 			return HashCode.Combine(x, y, z);
 		}
-
-		public override string ToString() {
-			return string.Format("({0}, {1}, {2})", x, y, z);
-		}
 	}
 
 	public struct Rect {
@@ -109,22 +105,6 @@ namespace UnityEngine {
 
 		public static Color yellow {
 			get { return new Color(1, 0.92f, 0.016f, 1); }
-		}
-
-		public static bool operator ==(Color x, Color y) {
-			return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-		}
-
-		public static bool operator !=(Color x, Color y) {
-			return !(x == y);
-		}
-
-		public override bool Equals(object other) {
-			return other is Color c && this == c;
-		}
-
-		public override int GetHashCode() {
-			return HashCode.Combine(r, g, b, a);
 		}
 	}
 

@@ -280,10 +280,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public int childCount {
-			get { return children.Count; }
-		}
-
 		public IEnumerator GetEnumerator() {
 			return children.ToArray().GetEnumerator();
 		}
