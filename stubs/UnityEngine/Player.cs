@@ -102,7 +102,7 @@ namespace UnityEngine {
 				int level = levelToLoad;
 				levelToLoad = -1;
 				foreach (GameObject go in objects.ToArray()) {
-					if (go.transform.parent == null && !go.kept && !go.prefab) DestroyNow(go);
+					if (go.transform.parent == null && !go.kept) DestroyNow(go);
 				}
 				Load(level);
 			}
