@@ -393,7 +393,7 @@ public class EffectManager : MonoBehaviour {
 		go.transform.localScale = UnityEngine.Vector3.one;
 		go.transform.position = starPos;
 		
-		go.GetComponent<UILabel>().text = string.Format("+{0}s", count);
+		go.GetComponent<UILabel>().text = string.Format("+{0}s", time);
 		
 		TweenScale scale = UITweener.Begin<TweenScale>(go, 0.25f);
 		

@@ -165,7 +165,8 @@ public class GameAudioManager : MonoBehaviour {
 
     void OnDestroy()
     {
-        instance = null;
+        if (instance == this)
+            instance = null;
         // Frees assets no longer referenced, such as effect clips loaded by PlayerAudio.
         Resources.UnloadUnusedAssets();
     }

@@ -291,7 +291,7 @@ public class GameManager : MonoBehaviour {
 				sameTypeStars = specialStarCtrl.AddSpecialStarToList (sameTypeStars);
 				yield return StartCoroutine (DeleteStarCtrl (sameTypeStars));
 				levelManager.FindRemoveList ();
-				if (CheckGameOver () && PlayerPrefs.GetString ("mode").Equals ("normal")) {
+				if (PlayerPrefs.GetString ("mode").Equals ("normal") && CheckGameOver ()) {
 					//無法選擇，完成關卡
 					//lock箱子選擇
 					effectManager.mask.enabled = true;

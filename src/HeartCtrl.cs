@@ -67,7 +67,7 @@ public class HeartCtrl : MonoBehaviour
         {
             PlayerPrefs.SetInt("lastTime", 300);
         }
-        else if((now - lastFreeHeart) >= (30 - PlayerPrefs.GetInt("heart")) * 300 || (now - lastFreeHeart) < 0)
+        else if((now - lastFreeHeart) >= (29 - PlayerPrefs.GetInt("heart")) * 300 + PlayerPrefs.GetInt("lastTime") || (now - lastFreeHeart) < 0)
         {
             PlayerPrefs.SetInt("heart", 30);
             PlayerPrefs.SetInt("lastTime", 300);
@@ -77,15 +77,19 @@ public class HeartCtrl : MonoBehaviour
             // Example: 7 hearts, 700 s since the last spend and lastTime 120 give +2 hearts and
             // 120 − 100 = 20 s left.
             PlayerPrefs.SetInt("heart", PlayerPrefs.GetInt("heart") + (int)((now - lastFreeHeart) / 300));
-            if((PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)) >= 0)
+            if((PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)) > 0)
             {
                 PlayerPrefs.SetInt("lastTime", (PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)));
             }
             else
             {
-                // A remainder larger than the countdown left restarts it at 300.
-                PlayerPrefs.SetInt("lastTime", 300);
+                // The countdown ran out within the remainder: one more heart, and the rest of the
+                // remainder runs off the next countdown.
+                PlayerPrefs.SetInt("heart", PlayerPrefs.GetInt("heart") + 1);
+                PlayerPrefs.SetInt("lastTime", (PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300) + 300));
             }
+            // The stored count now includes this time, so the next count starts from here.
+            PlayerPrefs.SetString("lastFreeHeart", now.ToString());
         }
         heartCount = PlayerPrefs.GetInt("heart");
         lastTime = PlayerPrefs.GetInt("lastTime");
@@ -107,6 +111,7 @@ public class HeartCtrl : MonoBehaviour
                 {
                     lastTime = 300;
                     heartCount += 1;
+                    heartCountLabel.text = heartCount.ToString();
                 }
             }
         }

@@ -68,14 +68,14 @@ public class MainGameUIManager : MonoBehaviour {
 		if(tempCoin > curCoin){
 			// The counter eases toward tempCoin at a speed set by the last amount added:
 			// AddCoin(10) gives rate 5, so 250 coins per second.
-			curCoin = (int)Mathf.MoveTowards(curCoin,tempCoin,Time.deltaTime * addCoinRate * 50);
+			curCoin = Mathf.CeilToInt(Mathf.MoveTowards(curCoin,tempCoin,Time.deltaTime * addCoinRate * 50));
 			coin.text = curCoin.ToString ();
 		}
 		
 		// 累计分数
 		if(tempScore > curS){
 			// Same easing for score: AddScore(100) gives rate 50, so 500 points per second.
-			curS = (int)Mathf.MoveTowards(curS,tempScore,Time.deltaTime * addScoreRate * 10);
+			curS = Mathf.CeilToInt(Mathf.MoveTowards(curS,tempScore,Time.deltaTime * addScoreRate * 10));
 			
 			curScore.text = curS.ToString ();
 			// The win check runs only in normal mode, and isWin stops it from starting the win
@@ -156,14 +156,14 @@ public class MainGameUIManager : MonoBehaviour {
 
 	// 得分
 	public void AddCoin(int coin) {
-		addCoinRate = coin/2;
+		addCoinRate = Mathf.Max(1, coin/2);
 		tempCoin += coin;
 		// The coin total is saved at once, while the label catches up over the next frames.
 		PlayerPrefs.SetInt ("coin", tempCoin);
 	}
 
 	public void AddScore(int score) {
-		addScoreRate = score/2;
+		addScoreRate = Mathf.Max(1, score/2);
 		tempScore += score;
 	}
 	
@@ -274,7 +274,7 @@ public class MainGameUIManager : MonoBehaviour {
 		}
 		isPause = false;
 		PlayerPrefs.SetInt ("level", curLv);
-		PlayerPrefs.SetInt ("coin", curCoin);
+		PlayerPrefs.SetInt ("coin", tempCoin);
 		PlayerPrefs.SetFloat ("time", timeBar.value);
 		PlayerPrefs.SetFloat ("tempTime", time);
 		Application.LoadLevel (0);
@@ -289,7 +289,7 @@ public class MainGameUIManager : MonoBehaviour {
 			PlayerPrefs.SetInt("loadLevel",0);
 		}
 		PlayerPrefs.SetInt ("level", curLv);
-		PlayerPrefs.SetInt ("coin", curCoin);
+		PlayerPrefs.SetInt ("coin", tempCoin);
 		PlayerPrefs.SetString("isWinToExit", "false");
 		Application.LoadLevel (0);
 	}
@@ -303,7 +303,7 @@ public class MainGameUIManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("loadLevel",0);
 		PlayerPrefs.SetInt ("level", 1);
 		PlayerPrefs.SetInt ("curScore", 0);
-		PlayerPrefs.SetInt ("coin", curCoin);
+		PlayerPrefs.SetInt ("coin", tempCoin);
 		Application.LoadLevel (1);
 	}
 	
@@ -315,7 +315,7 @@ public class MainGameUIManager : MonoBehaviour {
 		PlayerPrefs.SetString("mode","time");
 		PlayerPrefs.SetInt ("curScore", 0);
 		PlayerPrefs.SetFloat ("time", 0f);
-		PlayerPrefs.SetInt ("coin", curCoin);
+		PlayerPrefs.SetInt ("coin", tempCoin);
 		Application.LoadLevel (1);
 	}
 

@@ -90,7 +90,7 @@ public class ResultPanelManager : MonoBehaviour {
 	
 	public void NormalModeWinExit() {
 		PlayerPrefs.SetString("isWinToExit", "true");
-		PlayerPrefs.SetInt ("coin", uiManager.curCoin);
+		PlayerPrefs.SetInt ("coin", uiManager.tempCoin);
 		// Saved from the label, because InitUI restores saveScore after a win exit.
 		PlayerPrefs.SetInt("saveScore",int.Parse(uiManager.curScore.text));
 		PlayerPrefs.SetInt("loadLevel",1);

@@ -37,15 +37,16 @@ public class SpecialStarCtrl : MonoBehaviour {
 	public List<Star> FindRandomStars(Star star) {
 		List<Star> tempList = new List<Star> ();
 		tempList.Add (star);
-		// Collects the given tile plus five other distinct tiles. The board must hold at least six
-		// tiles for this loop to end.
+		// Collects the given tile plus five other distinct tiles, or every tile on a smaller board.
+		int total = 0;
+		gameManager.stars.ForEach(column => total += column.Count);
 		while (true) {
 			int randomC = Random.Range(0,gameManager.stars.Count);
 			int randomR = Random.Range(0,gameManager.stars[randomC].Count);
 			if(!tempList.Contains(gameManager.stars[randomC][randomR])){
 				tempList.Add(gameManager.stars[randomC][randomR]);
 			}
-			if(tempList.Count == 6){
+			if(tempList.Count == Mathf.Min(6, total)){
 				break;
 			}
 		}

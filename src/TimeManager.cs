@@ -66,10 +66,11 @@ public class TimeManager : MonoBehaviour
     {
         long now = DateTime.Now.Ticks / 10000000;
         lastFreeHeart = long.Parse(PlayerPrefs.GetString("lastFreeHeart").ToString());
-        // Elapsed seconds are counted since the last spend. Refill fully when enough time has
-        // passed for every missing heart, or when the clock went backwards. Example: 10 hearts
-        // need 20 × 300 = 6000 s. A count above 30 also lands here and is set back to 30.
-        if ((now - lastFreeHeart) >= (30 - PlayerPrefs.GetInt("heart")) * 300 || (now - lastFreeHeart) < 0)
+        // Elapsed seconds are counted since the last spend or count. Refill fully when enough time
+        // has passed for every missing heart, or when the clock went backwards. Example: 10 hearts
+        // with 200 s left on the countdown need 200 + 19 × 300 = 5900 s. A count above 30 also
+        // lands here and is set back to 30.
+        if ((now - lastFreeHeart) >= (29 - PlayerPrefs.GetInt("heart")) * 300 + PlayerPrefs.GetInt("lastTime") || (now - lastFreeHeart) < 0)
         {
             PlayerPrefs.SetInt("heart", 30);
             PlayerPrefs.SetInt("lastTime", 300);
@@ -79,16 +80,19 @@ public class TimeManager : MonoBehaviour
             // One heart per full 300 s, and the remainder shortens the countdown. Example: 1000 s
             // elapsed with lastTime 250 gives +3 hearts and 250 − 100 = 150.
             PlayerPrefs.SetInt("heart", PlayerPrefs.GetInt("heart") + (int)((now - lastFreeHeart) / 300));
-            if ((PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)) >= 0)
+            if ((PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)) > 0)
             {
                 PlayerPrefs.SetInt("lastTime", (PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300)));
             }
             else
             {
-                // A remainder larger than the countdown left restarts it at a full 300 instead of
-                // carrying over.
-                PlayerPrefs.SetInt("lastTime", 300);
+                // The countdown ran out within the remainder: one more heart, and the rest of the
+                // remainder runs off the next countdown.
+                PlayerPrefs.SetInt("heart", PlayerPrefs.GetInt("heart") + 1);
+                PlayerPrefs.SetInt("lastTime", (PlayerPrefs.GetInt("lastTime") - (int)((now - lastFreeHeart) % 300) + 300));
             }
+            // The stored count now includes this time, so the next count starts from here.
+            PlayerPrefs.SetString("lastFreeHeart", now.ToString());
         }
         heartCount = PlayerPrefs.GetInt("heart");
         lastTime = PlayerPrefs.GetInt("lastTime");
@@ -112,6 +116,7 @@ public class TimeManager : MonoBehaviour
                 {
                     lastTime = 300;
                     heartCount += 1;
+                    heartCountLabel.text = heartCount.ToString();
                 }
             }
         }

@@ -96,6 +96,14 @@ public class JobTests : Play {
 		Assert.Equal("1210", Text("CurScore"));
 		Assert.Equal("11", Text("Coin"));
 		Assert.Equal(11, PlayerPrefs.GetInt("coin"));
+
+		Paint((c, r) => c == 0 ? (r == 0 ? 4 : 3) : c == 8 && r < 2 ? 5 : Checker(c, r));
+		Tap(0, 8);
+		Wait(2);
+		Game.stars[0][0].type = "vertical";
+		Tap(0, 0);
+		Wait(3);
+		Assert.Equal((1210 + 8 * 8 * 5 + 5).ToString(), Text("CurScore"));
 	}
 
 	[Fact]
@@ -283,11 +291,16 @@ public class JobTests : Play {
 		Assert.False(first);
 		Assert.Equal(100, StarCount);
 
-		string board = string.Join(",", Game.stars.SelectMany(column => column).Select(s => s.color + s.type));
+		Paint((c, r) => c == 0 && r < 4 ? 3 : c == 9 && r < 2 ? 4 : Checker(c, r));
+		Game.stars[0].Take(4).ToList().ForEach(s => s.type = "coin");
+		MainGameUIManager ui = Script<MainGameUIManager>();
+		Tap(0, 0);
 		Commands.Key(KeyCode.Space);
-		Wait(0.5f);
+		for (int i = 0; i < 60 && ui.tempCoin == ui.curCoin; i++) Player.Frame();
+		string board = string.Join(",", Game.stars.SelectMany(column => column).Select(s => s.color + s.type));
 		Click("Exit");
 		Assert.Equal(0, Application.loadedLevel);
+		Assert.Equal(16, PlayerPrefs.GetInt("coin"));
 		Assert.True(Obj("Continue").GetComponent<UIButton>().isEnabled);
 		Click("Continue");
 		Wait(7);
@@ -340,11 +353,15 @@ public class JobTests : Play {
 		Assert.Equal(17, PlayerPrefs.GetInt("heart"));
 		Assert.Equal("17", Text("HeartCount"));
 		Assert.Matches("^00:(19|18)$", Text("HeartTime"));
+		Wait(20);
+		Assert.Equal("18", Text("HeartCount"));
 
 		PlayerPrefs.SetInt("heart", 3);
 		Click("Pause");
 		Wait(0.5f);
 		Click("Exit");
+		Wait(20);
+		Assert.Equal("4", Text("HeartCount"));
 		Click("TimeMode");
 		Wait(1);
 		Assert.True(IsOpen("BuyHeartPanel"));

@@ -180,34 +180,47 @@ public class RuleTests : Play {
 
 	[Fact]
 	public void HeartsRefillByElapsedTimeAndCountDownInMinutes() {
-		long now = DateTime.Now.Ticks / 10000000;
-		Player.Start(null);
-		HeartCtrl menu = Script<HeartCtrl>();
 		var cases = new[] {
 			(heart: 10, elapsed: 6000, lastTime: 200, heartAfter: 30, lastTimeAfter: 300),
 			(heart: 10, elapsed: -50, lastTime: 200, heartAfter: 30, lastTimeAfter: 300),
+			(heart: 28, elapsed: 450, lastTime: 100, heartAfter: 30, lastTimeAfter: 300),
 			(heart: 20, elapsed: 700, lastTime: 120, heartAfter: 22, lastTimeAfter: 20),
-			(heart: 20, elapsed: 650, lastTime: 20, heartAfter: 22, lastTimeAfter: 300),
-			(heart: 40, elapsed: 0, lastTime: 100, heartAfter: 40, lastTimeAfter: 300)
+			(heart: 20, elapsed: 650, lastTime: 20, heartAfter: 23, lastTimeAfter: 270),
+			(heart: 20, elapsed: 620, lastTime: 20, heartAfter: 23, lastTimeAfter: 300)
 		};
-		foreach (var c in cases) {
-			PlayerPrefs.SetInt("heart", c.heart);
-			PlayerPrefs.SetString("lastFreeHeart", (now - c.elapsed).ToString());
-			PlayerPrefs.SetInt("lastTime", c.lastTime);
-			menu.InitHeart();
-			Assert.Equal(c.heartAfter, PlayerPrefs.GetInt("heart"));
-			Assert.Equal(c.lastTimeAfter, PlayerPrefs.GetInt("lastTime"));
-			Assert.Equal(c.heartAfter.ToString(), menu.heartCountLabel.text);
+		void Refill(Action initHeart, UILabel heartCountLabel) {
+			foreach (var c in cases) {
+				long now = DateTime.Now.Ticks / 10000000;
+				PlayerPrefs.SetInt("heart", c.heart);
+				PlayerPrefs.SetString("lastFreeHeart", (now - c.elapsed).ToString());
+				PlayerPrefs.SetInt("lastTime", c.lastTime);
+				initHeart();
+				Assert.Equal(c.heartAfter, PlayerPrefs.GetInt("heart"));
+				Assert.Equal(c.lastTimeAfter, PlayerPrefs.GetInt("lastTime"));
+				Assert.Equal(c.heartAfter.ToString(), heartCountLabel.text);
+				initHeart();
+				Assert.Equal(c.heartAfter, PlayerPrefs.GetInt("heart"));
+			}
 		}
+		Player.Start(null);
+		HeartCtrl menu = Script<HeartCtrl>();
+		Refill(menu.InitHeart, menu.heartCountLabel);
+		PlayerPrefs.SetInt("heart", 40);
+		PlayerPrefs.SetInt("lastTime", 100);
+		menu.InitHeart();
+		Assert.Equal(40, PlayerPrefs.GetInt("heart"));
+		Assert.Equal(300, PlayerPrefs.GetInt("lastTime"));
 		Assert.Equal("05:00", menu.TimeParse(300));
 		Assert.Equal("01:05", menu.TimeParse(65));
 		Assert.Equal("00:09", menu.TimeParse(9));
 
 		Click("NewGame");
+		TimeManager game = Script<TimeManager>();
+		Refill(game.InitHeart, game.heartCountLabel);
 		PlayerPrefs.SetInt("heart", 40);
-		Script<TimeManager>().InitHeart();
+		game.InitHeart();
 		Assert.Equal(30, PlayerPrefs.GetInt("heart"));
-		Assert.Equal("00:09", Script<TimeManager>().TimeParse(9));
+		Assert.Equal("00:09", game.TimeParse(9));
 	}
 
 	[Fact]
@@ -234,5 +247,14 @@ public class RuleTests : Play {
 		List<Star> picked = special.FindRandomStars(random);
 		Assert.Equal(6, picked.Distinct().Count());
 		Assert.Contains(random, picked);
+
+		Paint((c, r) => c == 0 && r < 4 ? new[] { 2, 2, 3, 4 }[r] : 1);
+		Tap(5, 5);
+		Wait(3);
+		Assert.Equal(4, StarCount);
+		Game.stars[0][3].type = "random";
+		Tap(0, 3);
+		Wait(2);
+		Assert.Equal(0, StarCount);
 	}
 }

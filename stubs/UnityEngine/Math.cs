@@ -155,6 +155,18 @@ namespace UnityEngine {
 			return (int)Math.Floor(f);
 		}
 
+		public static int CeilToInt(float f) {
+			return (int)Math.Ceiling(f);
+		}
+
+		public static int Min(int a, int b) {
+			return Math.Min(a, b);
+		}
+
+		public static int Max(int a, int b) {
+			return Math.Max(a, b);
+		}
+
 		public static float Sin(float f) {
 			return (float)Math.Sin(f);
 		}
