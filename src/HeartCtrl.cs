@@ -60,7 +60,7 @@ public class HeartCtrl : MonoBehaviour
     public void InitHeart()
     {
         long now = DateTime.Now.Ticks / 10000000;
-        lastFreeHeart = long.Parse(PlayerPrefs.GetString("lastFreeHeart").ToString());
+        lastFreeHeart = long.Parse(PlayerPrefs.GetString("lastFreeHeart"));
         // Checked first so a stored count of 30 or more is kept as is; the refill branch below
         // would set it back to 30.
         if(PlayerPrefs.GetInt("heart") >= 30)

@@ -80,7 +80,7 @@ public class ResultPanelManager : MonoBehaviour {
 
 		int i = Mathf.FloorToInt(500 * Mathf.Pow(PlayerPrefs.GetInt("level"), 1.55f));
 		// Same target formula as InitUI, passed to the start animation.
-		int targetScore = (int)(i - i%1000 + PlayerPrefs.GetInt("level") * 1000);
+		int targetScore = i - i%1000 + PlayerPrefs.GetInt("level") * 1000;
 
 		uiManager.InitUI ();
 		yield return StartCoroutine(effectManager.NormalModeStartAnimation (PlayerPrefs.GetInt ("level"),targetScore));
@@ -140,7 +140,7 @@ public class ResultPanelManager : MonoBehaviour {
 		yield return new WaitForSeconds(0.35f);
 		gameManager.ResetGame ();
 		int i = Mathf.FloorToInt(500 * Mathf.Pow(PlayerPrefs.GetInt("level"), 1.55f));
-		int targetScore = (int)(i - i%1000 + PlayerPrefs.GetInt("level") * 1000);
+		int targetScore = i - i%1000 + PlayerPrefs.GetInt("level") * 1000;
 
 		// This must run before InitUI, which reads curScore. The target label still holds the old
 		// target here.

@@ -65,7 +65,7 @@ public class TimeManager : MonoBehaviour
     public void InitHeart()
     {
         long now = DateTime.Now.Ticks / 10000000;
-        lastFreeHeart = long.Parse(PlayerPrefs.GetString("lastFreeHeart").ToString());
+        lastFreeHeart = long.Parse(PlayerPrefs.GetString("lastFreeHeart"));
         // Elapsed seconds are counted since the last spend or count. Refill fully when enough time
         // has passed for every missing heart, or when the clock went backwards. Example: 10 hearts
         // with 200 s left on the countdown need 200 + 19 × 300 = 5900 s. A count above 30 also
@@ -262,7 +262,7 @@ public class TimeManager : MonoBehaviour
         // Target score is 500 × level^1.55 rounded down to thousands, plus 1000 per level. Level
         // 1: 500 becomes 0 + 1000 = 1000. Level 4: 4287 becomes 4000 + 4000 = 8000.
         int x = Mathf.FloorToInt(500 * Mathf.Pow(PlayerPrefs.GetInt("level"), 1.55f));
-        int targetScore = (int)(x - x % 1000 + PlayerPrefs.GetInt("level") * 1000f);
+        int targetScore = x - x % 1000 + PlayerPrefs.GetInt("level") * 1000;
         uiManager.InitUI();
         // The UI is reset first; cubes are built only after the intro animation completes.
         yield return StartCoroutine(effectManager.NormalModeStartAnimation(PlayerPrefs.GetInt("level"), targetScore));
