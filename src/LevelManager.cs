@@ -78,7 +78,7 @@ public class LevelManager : MonoBehaviour {
   {
     // Tracks the column index of the previous entry; a change starts a new column, so saved
     // entries must be grouped by column.
-    int lastRow = -1;//上一个列
+    int lastColumn = -1;//上一个列
     columns = PlayerPrefsX.GetIntArray("columns");
     rows = PlayerPrefsX.GetIntArray("rows");
     colors = PlayerPrefsX.GetIntArray("colors");
@@ -94,7 +94,7 @@ public class LevelManager : MonoBehaviour {
     GameObject col;//列的GameObject
     for(int i = 0; i < columns.Length; i ++) {
       //若是新的一列
-      if(columns[i] != lastRow) {
+      if(columns[i] != lastColumn) {
         gameManager.stars.Add(new List<Star>());
         gameManager.stars_pos.Add(new List<Vector3>());
 
@@ -108,7 +108,7 @@ public class LevelManager : MonoBehaviour {
         col.transform.localPosition = new Vector3(columns[i] * 61, 0, 0);
         gameManager.stars_column_pos.Add(col.transform.localPosition);
 
-        lastRow = columns[i];
+        lastColumn = columns[i];
       }
 
       star = Instantiate(gameManager.cube) as GameObject;
