@@ -603,7 +603,7 @@ public class EffectManager : MonoBehaviour {
 
 		// Appends to the text the prefab already has; labels[0] and labels[1] follow the child
 		// order returned by GetComponentsInChildren.
-		labels[0].text += 1000;
+		labels[0].text += curBonus;
 		
 		labels[1].text += count + "个";
 		
