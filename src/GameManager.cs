@@ -394,8 +394,7 @@ public class GameManager : MonoBehaviour {
 	/// <returns>The same type stars.</returns>
 	/// <param name="id">Identifier.</param>
 	public List<Star> FindSameTypeStars(int id){
-		List<Star> sameColorStars = new List<Star> ();
-		sameColorStars = FindNearByStars (id);
+		List<Star> sameColorStars = FindNearByStars (id);
 		//進這、表示上左下右的星星存在且尚未被加進清單中
 		for (int i = 0; i < sameColorStars.Count; i++) {
 			if(sameColorStars[i].color == tempType && !tempList.Contains(sameColorStars[i])){
@@ -553,9 +552,9 @@ public class GameManager : MonoBehaviour {
 		coinStarCount = 0;
 		timeStarCount = 0;
 		list.ForEach (star => {
-			coinStarCount = star.type.Equals("coin") ? coinStarCount += 1 : coinStarCount;
-			diamondStarCount = star.type.Equals("diamond") ? diamondStarCount += 1 : diamondStarCount;
-			timeStarCount = star.type.Equals("time") ? timeStarCount += 1 : timeStarCount;
+			if (star.type.Equals("coin")) coinStarCount++;
+			if (star.type.Equals("diamond")) diamondStarCount++;
+			if (star.type.Equals("time")) timeStarCount++;
 		});
 	}
 
@@ -564,7 +563,7 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	/// <returns><c>true</c>, if game over was checked, <c>false</c> otherwise.</returns>
 	public bool CheckGameOver(){
-		List<Star> same = new List<Star> ();
+		List<Star> same;
 		List<int> list;
 		foreach(List<Star> innerList in stars){
 			foreach (Star innerStar in innerList){

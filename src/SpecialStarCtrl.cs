@@ -30,8 +30,7 @@ public class SpecialStarCtrl : MonoBehaviour {
 	public List<Star> FindVerticalStars(Star star) {
 		int c = star.column;
 		// This returns the live column list from gameManager, not a copy.
-		List<Star> tempList = gameManager.stars[c];
-		return tempList;
+		return gameManager.stars[c];
 	}
 	
 	public List<Star> FindRandomStars(Star star) {
